@@ -93,6 +93,7 @@ namespace ObtaRio
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            ViewModelLocator.Instance.SymbolVM.QuerySymbols();
         }
 
 

@@ -71,7 +71,7 @@ namespace ObtaRio
         /// <param name="title"></param>
         /// <param name="button">支持以下按钮选择，YESNO  YESNOCANCEL  OK  OKCANCEL</param>
         /// <returns>MessageBoxResult</returns>
-        public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton button, Window owner = null, bool isModalWindow = true, bool isTopmost = false)
+        public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton button = MessageBoxButton.OK, Window owner = null, bool isModalWindow = true, bool isTopmost = false)
         {
             try
             {

@@ -25,6 +25,25 @@ namespace ObtaRio.UserUC.PgUserCenter
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                // 品种下拉框：全部（-100）加上各品种
+                var symbolVM = ViewModelLocator.Instance.SymbolVM;
+                if (symbolVM.Symbols == null)
+                {
+                    symbolVM.QuerySymbols();
+                }
+                foreach (var cb in new[] { cbSymbol, cbSymbol_Customer })
+                {
+                    var items = new List<symbols>(symbolVM.Symbols ?? new List<symbols>());
+                    items.Insert(0, new symbols { symbolID = -100, cnName = "全部" });
+                    cb.ItemsSource = items;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
+            }
         }
 
         int page = 1;
