@@ -40,9 +40,13 @@ namespace Torvavan.ViewModel
             set { Set(ref selectedQuotationImg, value); }
         }
 
+        /// <summary>
+        /// 先取一次行情（主窗口打开时即有价格），再定时轮询
+        /// </summary>
         public void Start()
         {
-            pollTimer = new Timer(o => QueryQuotations(), null, 0, PollInterval);
+            QueryQuotations();
+            pollTimer = new Timer(o => QueryQuotations(), null, PollInterval, PollInterval);
         }
 
         public void Stop()

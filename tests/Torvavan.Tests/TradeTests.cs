@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using Torvavan.Models;
 using Torvavan.TradeEngine.Model;
 using Xunit;
@@ -72,9 +71,7 @@ namespace Torvavan.Tests
         {
             var quotationVM = Vm.QuotationVM;
             Login(Customer);
-            for (int i = 0; i < 50 && quotationVM.Quotations == null; i++) Thread.Sleep(100);
             quotationVM.Stop();
-            Thread.Sleep(200);
             var first = quotationVM.Quotations[0];
             quotationVM.SelectedQuotation = new QuotationModel { StockCode = first.StockCode, StockName = first.StockName, CurrentPrice = first.CurrentPrice };
 
