@@ -112,6 +112,7 @@ namespace ObtaRio
                         win.LButtons.Add(new Button() { Content = "取消" });
                         break;
                 }
+                win.LButtons.ForEach(b => b.Click += win.Button_Click);
 
                 if (owner != null)
                 {
