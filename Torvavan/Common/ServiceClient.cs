@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Net;
 using System.Text;
@@ -24,6 +25,27 @@ namespace Torvavan.Common
                 string json = client.UploadString(BaseUrl + name, JsonConvert.SerializeObject(args));
                 return JsonConvert.DeserializeObject<ServiceResult<T>>(json);
             }
+        }
+
+        /// <summary>
+        /// 调用并取 Data；失败或出错时记日志，返回 default
+        /// </summary>
+        public static T CallData<T>(string name, object args)
+        {
+            try
+            {
+                var result = Call<T>(name, args);
+                if (result.Success)
+                {
+                    return result.Data;
+                }
+                Logger.Error(name, new Exception(result.Msg));
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(name, ex);
+            }
+            return default(T);
         }
     }
 }

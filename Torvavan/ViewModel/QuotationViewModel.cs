@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using Torvavan.Common;
 using Torvavan.Models;
@@ -60,19 +58,12 @@ namespace Torvavan.ViewModel
         /// </summary>
         public void QueryQuotations()
         {
-            try
+            var list = ServiceClient.CallData<List<QuotationModel>>("quotations", new { });
+            Quotations = list;
+            var selected = SelectedQuotation;
+            if (selected != null && list != null)
             {
-                var list = ServiceClient.Call<List<QuotationModel>>("quotations", new { }).Data;
-                Quotations = list;
-                var selected = SelectedQuotation;
-                if (selected != null)
-                {
-                    SelectedQuotation = list.Find(q => q.StockCode == selected.StockCode) ?? selected;
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
+                SelectedQuotation = list.Find(q => q.StockCode == selected.StockCode) ?? selected;
             }
         }
     }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Torvavan.Common;
 using Torvavan.Models.DBModels;
 using Torvavan.TradeEngine.Model;
@@ -45,14 +43,7 @@ namespace Torvavan.ViewModel
         /// </summary>
         public void QuerySymbols()
         {
-            try
-            {
-                Symbols = ServiceClient.Call<List<symbols>>("symbols", new { }).Data;
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
-            }
+            Symbols = ServiceClient.CallData<List<symbols>>("symbols", new { });
         }
 
         /// <summary>
@@ -65,15 +56,7 @@ namespace Torvavan.ViewModel
 
         public List<risk_group_inc> GetRiskGroupInc(string symbolId, string userType)
         {
-            try
-            {
-                return ServiceClient.Call<List<risk_group_inc>>("riskgroups", new { symbolId, userType }).Data;
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
-                return null;
-            }
+            return ServiceClient.CallData<List<risk_group_inc>>("riskgroups", new { symbolId, userType });
         }
     }
 }

@@ -184,20 +184,7 @@ namespace Torvavan.ViewModel
 
         private PageResult<T> Query<T>(string name, string where, int page, int pageSize, string order)
         {
-            try
-            {
-                var result = ServiceClient.Call<PageResult<T>>(name, new { where, page, pageSize, order });
-                if (result.Success)
-                {
-                    return result.Data;
-                }
-                Logger.Error(name, new Exception(result.Msg));
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
-            }
-            return null;
+            return ServiceClient.CallData<PageResult<T>>(name, new { where, page, pageSize, order });
         }
     }
 }

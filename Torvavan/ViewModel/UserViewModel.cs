@@ -118,20 +118,7 @@ namespace Torvavan.ViewModel
 
         private string QueryUrl(string name, string password, string money)
         {
-            try
-            {
-                var result = ServiceClient.Call<string>(name, new { User.token, password, money });
-                if (result.Success)
-                {
-                    return result.Data;
-                }
-                Logger.Error(name, new Exception(result.Msg));
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
-            }
-            return string.Empty;
+            return ServiceClient.CallData<string>(name, new { User.token, password, money }) ?? string.Empty;
         }
     }
 }
