@@ -30,7 +30,7 @@ namespace ObtaRio
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // This event cannot keep the process alive; it only gets a chance to log.
-            Logger.Error(MethodInfo.GetCurrentMethod().Name, new Exception("系统错误"));
+            Logger.Error(MethodInfo.GetCurrentMethod().Name, e.ExceptionObject as Exception);
         }
 
 
@@ -63,7 +63,7 @@ namespace ObtaRio
                             File.Move(newfile, filePath);
                         }
                         // Runs on every startup, whether or not a swap happened.
-                        StarupProcess("Torvavan.Update.exe");
+                        StarupProcess(filePath);
                     }
                     catch (Exception ex)
                     {

@@ -22,8 +22,10 @@ namespace ObtaRio
         public WinUserCenter()
         {
             InitializeComponent();
-            // Closes together with the application's main window.
-            Application.Current.MainWindow.Closing += MainWindow_Closing;
+            // Closes together with the application's main window, and lets go of it once closed.
+            var main = Application.Current.MainWindow;
+            main.Closing += MainWindow_Closing;
+            Closed += (s, e) => main.Closing -= MainWindow_Closing;
         }
 
         private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -102,9 +104,9 @@ namespace ObtaRio
         {
             try
             {
-                // An instance that exists but is not active is replaced by a new window rather
-                // than reused.
-                if (win == null || !win.IsActive)
+                // Activate returning false means the window was closed, so a fresh one is
+                // created; an open one is brought forward and reused.
+                if (win == null || !win.Activate())
                 {
                     win = null;
                     win = new WinUserCenter();

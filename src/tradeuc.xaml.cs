@@ -197,9 +197,9 @@ namespace ObtaRio
             }
             else if (inValue > this.MAXMONEY)
             {
-                // Converting the decimal maximum rounds to the nearest integer. A balance of
-                // 1250.50 becomes 1250, which need not be a multiple of the step.
-                inValue = Convert.ToInt32(this.MAXMONEY);
+                // The decimal maximum is rounded down, so the stake never passes the balance. A
+                // balance of 1250.60 becomes 1250, which need not be a multiple of the step.
+                inValue = Convert.ToInt32(Math.Floor(this.MAXMONEY));
                 this.SetTxtMoney(inValue);
             }
             // Writes back only when the rounded value differs from the stored stake.
@@ -240,7 +240,7 @@ namespace ObtaRio
                 temp += this.STEPVALUE;
                 if (temp > this.MAXMONEY)
                 {
-                    temp = Convert.ToInt32(this.MAXMONEY);
+                    temp = Convert.ToInt32(Math.Floor(this.MAXMONEY));
                 }
 
                 this.SetTxtMoney(temp);

@@ -142,6 +142,8 @@ namespace ObtaRio
                 }
                 // Always topmost, whatever isTopmost asked for above.
                 win.Topmost = true;
+                // A later call replaces win; this call answers with its own box.
+                var box = win;
                 if (isModalWindow)
                 {
                     win.ShowDialog();
@@ -153,7 +155,7 @@ namespace ObtaRio
 
                 // For a modal box this is the button that was clicked. Show returns at once, so a
                 // non-modal box always returns None, the enum default.
-                return win.MsgResult;
+                return box.MsgResult;
             }
             catch (Exception ex)
             {

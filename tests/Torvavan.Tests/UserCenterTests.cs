@@ -28,7 +28,7 @@ namespace Torvavan.Tests
             Assert.Equal(1, OrderCount(" and type = '120'"));
             Assert.Equal(1, OrderCount(string.Format(" and position = '{0}'", TabelConver.ConvertPosition(-1))));
             Assert.Equal(1, OrderCount(string.Format(" and status = '{0}'", TabelConver.ConvertOrderStatus(0))));
-            Assert.Equal(2, OrderCount(" and openTime between '2026/11/1' and '2026/11/30'"));
+            Assert.Equal(2, OrderCount(" and openTime between '2026-11-01' and '2026-11-15 23:59:59'"));
 
             var vm = Vm.UserCenterVM;
             vm.QueryOrderByHistory(1, 2, "where userid = 1", "desc");
@@ -55,7 +55,7 @@ namespace Torvavan.Tests
             var vm = Vm.UserCenterVM;
             vm.QueryCaptialFlow("where userid = 1 and type=2", 1, 20);
             Assert.Equal(600m, vm.CapitalFlowList.Single().money);
-            vm.QueryCaptialFlow("where userid = 1 and (changeTime >= unix_timestamp('2026-11-02') and changeTime <= unix_timestamp('2026-11-30'))", 1, 20);
+            vm.QueryCaptialFlow("where userid = 1 and (changeTime >= unix_timestamp('2026-11-02') and changeTime <= unix_timestamp('2026-11-15 23:59:59'))", 1, 20);
             Assert.Equal(new[] { 200m, 100m }, vm.CapitalFlowList.Select(f => f.money));
 
             vm.QueryMyCustomerCaptialFlow("where directAgentID = 1 and userid != 1 and type=1", 1, 20);
@@ -79,7 +79,7 @@ namespace Torvavan.Tests
             Assert.Equal(Customer, Found(" and loginname='13800000002'"));
             Assert.Equal(SubAgent, Found(" and mobile='15800000003'"));
             Assert.Equal(Customer, Found(" and usertype=0"));
-            Assert.Equal(SubAgent, Found(" and regtime between '2026/5/1' and '2026/12/31'"));
+            Assert.Equal(SubAgent, Found(" and regtime between '2026-05-01' and '2026-06-20 23:59:59'"));
         }
 
         [Fact]

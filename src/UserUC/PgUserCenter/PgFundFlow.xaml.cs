@@ -62,7 +62,7 @@ namespace ObtaRio.UserUC.PgUserCenter
             {
                 int cbCapitalFlowType_Value = Convert.ToInt32(cbCapitalFlowType.SelectedValue);
                 string dpStartTime_Value = dpStartTime.SelectedDate.HasValue ? dpStartTime.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
-                string dpEndTime_Value = dpEndTime.SelectedDate.HasValue ? dpEndTime.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
+                string dpEndTime_Value = dpEndTime.SelectedDate.HasValue ? dpEndTime.SelectedDate.Value.ToString("yyyy-MM-dd 23:59:59", System.Globalization.CultureInfo.InvariantCulture) : "";
 
                 SqlWhere = string.Format("where userid = {0}", ViewModelLocator.Instance.UserID);
 
@@ -187,7 +187,7 @@ namespace ObtaRio.UserUC.PgUserCenter
             {
                 int cbCapitalFlowType_Value = Convert.ToInt32(cbCapitalFlowType_Customer.SelectedValue);
                 string dpStartTime_Value = dpStartTime_Customer.SelectedDate.HasValue ? dpStartTime_Customer.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
-                string dpEndTime_Value = dpEndTime_Customer.SelectedDate.HasValue ? dpEndTime_Customer.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
+                string dpEndTime_Value = dpEndTime_Customer.SelectedDate.HasValue ? dpEndTime_Customer.SelectedDate.Value.ToString("yyyy-MM-dd 23:59:59", System.Globalization.CultureInfo.InvariantCulture) : "";
 
                 SqlWhere_Customer = string.Format("where directAgentID = {0} and userid != {0}", ViewModelLocator.Instance.UserID);
 

@@ -58,8 +58,8 @@ namespace ObtaRio.UserUC.PgUserCenter
                 string loginname = txtName.Text;
                 string phone = txtPhone.Text;
                 int state = ((Torvavan.Models.UserModels.KeyValueEntity)cbUserType.SelectedValue).Key;
-                string startTime = dpStartTime.Text;
-                string endTime = dpEndTime.Text;
+                string startTime = dpStartTime.SelectedDate.HasValue ? dpStartTime.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
+                string endTime = dpEndTime.SelectedDate.HasValue ? dpEndTime.SelectedDate.Value.ToString("yyyy-MM-dd 23:59:59", System.Globalization.CultureInfo.InvariantCulture) : "";
                 SqlWhere = string.Format("where directagentid = {0} and userid != {0}", ViewModelLocator.Instance.UserID);
                 if (!string.IsNullOrEmpty(loginname))
                 {

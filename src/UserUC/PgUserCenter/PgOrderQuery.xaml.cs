@@ -163,8 +163,8 @@ namespace ObtaRio.UserUC.PgUserCenter
                 string symbolType = Convert.ToString(cbSymbolType.SelectedValue);
                 int position = Convert.ToInt32(cbPosition.SelectedValue);
                 int profit = Convert.ToInt32(cbProfit.SelectedValue);
-                string startTime = dpStartTime.Text;
-                string endTime = dpEndTime.Text;
+                string startTime = dpStartTime.SelectedDate.HasValue ? dpStartTime.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
+                string endTime = dpEndTime.SelectedDate.HasValue ? dpEndTime.SelectedDate.Value.ToString("yyyy-MM-dd 23:59:59", System.Globalization.CultureInfo.InvariantCulture) : "";
                 SqlWhere = string.Format("where userid = {0}", ViewModelLocator.Instance.UserID);
                 if (symbol != -100)
                 {
@@ -238,8 +238,8 @@ namespace ObtaRio.UserUC.PgUserCenter
                 int symbolType = Convert.ToInt32( cbSymbolType_Customer.SelectedValue);
                 int position = Convert.ToInt32(cbPosition_Customer.SelectedValue);
                 int profit = Convert.ToInt32(cbProfit_Customer.SelectedValue);
-                string startTime = dpStartTime_Customer.Text;
-                string endTime = dpEndTime_Customer.Text;
+                string startTime = dpStartTime_Customer.SelectedDate.HasValue ? dpStartTime_Customer.SelectedDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) : "";
+                string endTime = dpEndTime_Customer.SelectedDate.HasValue ? dpEndTime_Customer.SelectedDate.Value.ToString("yyyy-MM-dd 23:59:59", System.Globalization.CultureInfo.InvariantCulture) : "";
                 SqlWhere_customer = string.Format("where directAgentID = {0} and userid != {0}", ViewModelLocator.Instance.UserID);
                 if (symbol != -100)
                 {
