@@ -86,10 +86,10 @@ namespace ObtaRio
         public TradeUC()
         {
             this.InitializeComponent();
-            ViewModelLocator.Instance.UserCenterVM.OnOrderDefeatEvent -= BinaryOrderVM_OrderDefeatEvent;
+            ViewModelLocator.Instance.UserCenterVM.OnOrderDefeatEvent -= UserCenterVM_OnOrderDefeatEvent;
             // The handler shows a result dialog for every order result raised by the shared
             // UserCenterVM.
-            ViewModelLocator.Instance.UserCenterVM.OnOrderDefeatEvent += BinaryOrderVM_OrderDefeatEvent;
+            ViewModelLocator.Instance.UserCenterVM.OnOrderDefeatEvent += UserCenterVM_OnOrderDefeatEvent;
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -102,15 +102,15 @@ namespace ObtaRio
 
             try
             {
-                symbols quotaion = (symbols)(sender as ComboBox).SelectedItem;
-                if (quotaion == null)
+                symbols symbol = (symbols)(sender as ComboBox).SelectedItem;
+                if (symbol == null)
                 {
                     return;
                 }
                 // The step used for rounding and for the +/- buttons comes from the product's
                 // investBase. It is replaced before the risk groups are requested.
-                this.STEPVALUE = quotaion.investBase;
-                ViewModelLocator.Instance.SymbolVM.QueryRiskGroupInc(quotaion.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
+                this.STEPVALUE = symbol.investBase;
+                ViewModelLocator.Instance.SymbolVM.QueryRiskGroupInc(symbol.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
                 this.UpdateCurrentPriceTxt(sender);
 
                 #region 根据品种动态更改图片
@@ -119,7 +119,7 @@ namespace ObtaRio
                 // If that file is missing, DEFAULT.png is used. If neither exists, an empty path
                 // is set.
                 var tempdir = AppDomain.CurrentDomain.BaseDirectory;
-                var name = quotaion.symbolName.ToUpper() + ".png";
+                var name = symbol.symbolName.ToUpper() + ".png";
                 var rpath = @"Resource\Imgs\ProductsImgs\";
                 var path = Path.Combine(tempdir, rpath, name);
                 if (!File.Exists(path))
@@ -328,7 +328,7 @@ namespace ObtaRio
             int position = 1;
             Order(position);
         }
-        private void BinaryOrderVM_OrderDefeatEvent(ServiceResult<string> res)
+        private void UserCenterVM_OnOrderDefeatEvent(ServiceResult<string> res)
         {
             // A null result is shown as a system error under the failure title.
             if (res != null)

@@ -111,18 +111,18 @@ namespace ObtaRio.UserUC.PgUserCenter
                            //处理品种 档位
                             ComboBox cb = sender as ComboBox;
                             symbols symbol = (symbols)cb.SelectedItem;
-                            List<Torvavan.Models.DBModels.risk_group_inc> iReturn = ViewModelLocator.Instance.SymbolVM.GetRiskGroupInc(symbol.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
-                            if (iReturn==null)
+                            List<Torvavan.Models.DBModels.risk_group_inc> riskGroups = ViewModelLocator.Instance.SymbolVM.GetRiskGroupInc(symbol.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
+                            if (riskGroups==null)
                             {
-                                iReturn = new List<Torvavan.Models.DBModels.risk_group_inc>();
+                                riskGroups = new List<Torvavan.Models.DBModels.risk_group_inc>();
                             }
-                            iReturn.Insert(0, new Torvavan.Models.DBModels.risk_group_inc { riskGroupIncID = -100, optionType = "-100" });
+                            riskGroups.Insert(0, new Torvavan.Models.DBModels.risk_group_inc { riskGroupIncID = -100, optionType = "-100" });
                             if (cb.Name == "cbSymbol")
                             {
-                                cbSymbolType.ItemsSource = iReturn;
+                                cbSymbolType.ItemsSource = riskGroups;
                             }
                             else {
-                                cbSymbolType_Customer.ItemsSource = iReturn;
+                                cbSymbolType_Customer.ItemsSource = riskGroups;
                             }
                         }));
                     });
