@@ -171,7 +171,7 @@ namespace ObtaRio
         {
             try
             {
-                var listBox = sender as System.Windows.Controls.ListBox;
+                var listBox = sender as ListBox;
 
                 if (listBox != null)
                 {

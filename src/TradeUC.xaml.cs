@@ -236,7 +236,7 @@ namespace ObtaRio
             {
                 // Summed as Int64 so that adding a step cannot overflow before the comparison with
                 // the maximum.
-                Int64 temp = Convert.ToInt64(this.TRADEMONEY);
+                Int64 temp = this.TRADEMONEY;
                 temp += this.STEPVALUE;
                 if (temp > this.MAXMONEY)
                 {
@@ -289,7 +289,7 @@ namespace ObtaRio
             var combox = sender as ComboBox;
             if (combox != null)
             {
-                var symbol = (combox.SelectedItem as symbols);
+                var symbol = combox.SelectedItem as symbols;
                 if (symbol != null)
                 {
                     var quotations = ViewModelLocator.Instance.QuotationVM.Quotations;
@@ -325,8 +325,7 @@ namespace ObtaRio
         private void orderup_Click(object sender, RoutedEventArgs e)
         {
             // 1 means up. StandardShow treats every other value as down.
-            int position = 1;
-            Order(position);
+            Order(1);
         }
         private void UserCenterVM_OnOrderDefeatEvent(ServiceResult<string> res)
         {
@@ -352,8 +351,7 @@ namespace ObtaRio
 
         private void orderdown_Click(object sender, RoutedEventArgs e)
         {
-            int position = -1;
-            Order(position);
+            Order(-1);
         }
 
         private void Order(int position)

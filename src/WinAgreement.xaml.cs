@@ -105,30 +105,30 @@ namespace ObtaRio
                 {
                     if (buffer[0] == 0xEF && buffer[1] == 0xBB)
                     {
-                        return System.Text.Encoding.UTF8;
+                        return Encoding.UTF8;
                     }
                     else if (buffer[0] == 0xFE && buffer[1] == 0xFF)
                     {
-                        return System.Text.Encoding.BigEndianUnicode;
+                        return Encoding.BigEndianUnicode;
                     }
                     else if (buffer[0] == 0xFF && buffer[1] == 0xFE)
                     {
-                        return System.Text.Encoding.Unicode;
+                        return Encoding.Unicode;
                     }
                     else
                     {
-                        return System.Text.Encoding.Default;
+                        return Encoding.Default;
                     }
                 }
                 else
                 {
-                    return System.Text.Encoding.Default;
+                    return Encoding.Default;
                 }
             }
             catch (Exception ex)
             {
                 Logger.Error(MethodBase.GetCurrentMethod().Name, ex);
-                return System.Text.Encoding.Default;
+                return Encoding.Default;
             }
 
         }

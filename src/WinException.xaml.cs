@@ -126,8 +126,8 @@ namespace ObtaRio
                     catch (Exception)
                     {
                         win.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                        top = (Torvavan.Common.WindowHelper.GetWorkSpace().Height - win.Height) / 2;
-                        left = (Torvavan.Common.WindowHelper.GetWorkSpace().Width - win.Width) / 2;
+                        top = (WindowHelper.GetWorkSpace().Height - win.Height) / 2;
+                        left = (WindowHelper.GetWorkSpace().Width - win.Width) / 2;
                         win.Top = top;
                         win.Left = left;
                     }
@@ -135,8 +135,8 @@ namespace ObtaRio
                 else
                 {
                     win.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                    top = (Torvavan.Common.WindowHelper.GetWorkSpace().Height - win.Height) / 2;
-                    left = (Torvavan.Common.WindowHelper.GetWorkSpace().Width - win.Width) / 2;
+                    top = (WindowHelper.GetWorkSpace().Height - win.Height) / 2;
+                    left = (WindowHelper.GetWorkSpace().Width - win.Width) / 2;
                     win.Top = top;
                     win.Left = left;
                 }
@@ -209,7 +209,7 @@ namespace ObtaRio
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Drags the shared instance.
-            Torvavan.Common.WindowHelper.DragMove(sender, e, win);
+            WindowHelper.DragMove(sender, e, win);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace ObtaRio
         {
             // DragMove is only valid while the left button is held. Otherwise it throws
             // InvalidOperationException.
-            if (e.ButtonState == System.Windows.Input.MouseButtonState.Pressed)
+            if (e.ButtonState == MouseButtonState.Pressed)
             {
                 this.DragMove();
             }

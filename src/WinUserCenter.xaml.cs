@@ -14,7 +14,6 @@ namespace ObtaRio
     /// </summary>
     public partial class WinUserCenter : Window
     {
-        private WinUserCenter winuser;
         /// <summary>
         /// Single instance reused by FunInClicked.
         /// </summary>
@@ -108,7 +107,6 @@ namespace ObtaRio
                 // created; an open one is brought forward and reused.
                 if (win == null || !win.Activate())
                 {
-                    win = null;
                     win = new WinUserCenter();
                 }
                 else

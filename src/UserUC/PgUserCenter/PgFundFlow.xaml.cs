@@ -42,9 +42,9 @@ namespace ObtaRio.UserUC.PgUserCenter
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         string strwhere = GetSql();
-                        if (this.DataContext is UserCenterViewModel)
+                        if (this.DataContext is UserCenterViewModel vm)
                         {
-                            (this.DataContext as UserCenterViewModel).QueryCaptialFlow(strwhere, page, pageSize);
+                            vm.QueryCaptialFlow(strwhere, page, pageSize);
                         }
 
                     }));
@@ -167,9 +167,9 @@ namespace ObtaRio.UserUC.PgUserCenter
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         string strwhere = GetSql_Customer();
-                        if (this.DataContext is UserCenterViewModel)
+                        if (this.DataContext is UserCenterViewModel vm)
                         {
-                            (this.DataContext as UserCenterViewModel).QueryMyCustomerCaptialFlow(strwhere, page, pageSize);
+                            vm.QueryMyCustomerCaptialFlow(strwhere, page, pageSize);
                         }
 
                     }));

@@ -38,9 +38,9 @@ namespace ObtaRio.UserUC.PgUserCenter
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         string sqlWhere = GetSql();
-                        if (this.DataContext is UserCenterViewModel)
+                        if (this.DataContext is UserCenterViewModel vm)
                         {
-                            (this.DataContext as UserCenterViewModel).QueryMyCustomer(sqlWhere, page, pageSize);
+                            vm.QueryMyCustomer(sqlWhere, page, pageSize);
                         }
                     }));
                 });

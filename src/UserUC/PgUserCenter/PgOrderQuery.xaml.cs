@@ -9,6 +9,7 @@ using Torvavan.Common;
 using Torvavan.ViewModel;
 using Torvavan.TradeEngine.Model;
 using Torvavan.Models;
+using Torvavan.Models.DBModels;
 
 namespace ObtaRio.UserUC.PgUserCenter
 {
@@ -111,12 +112,12 @@ namespace ObtaRio.UserUC.PgUserCenter
                            //处理品种 档位
                             ComboBox cb = sender as ComboBox;
                             symbols symbol = (symbols)cb.SelectedItem;
-                            List<Torvavan.Models.DBModels.risk_group_inc> riskGroups = ViewModelLocator.Instance.SymbolVM.GetRiskGroupInc(symbol.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
+                            List<risk_group_inc> riskGroups = ViewModelLocator.Instance.SymbolVM.GetRiskGroupInc(symbol.symbolID.ToString(), ViewModelLocator.Instance.UserVM.User.type.ToString());
                             if (riskGroups==null)
                             {
-                                riskGroups = new List<Torvavan.Models.DBModels.risk_group_inc>();
+                                riskGroups = new List<risk_group_inc>();
                             }
-                            riskGroups.Insert(0, new Torvavan.Models.DBModels.risk_group_inc { riskGroupIncID = -100, optionType = "-100" });
+                            riskGroups.Insert(0, new risk_group_inc { riskGroupIncID = -100, optionType = "-100" });
                             if (cb.Name == "cbSymbol")
                             {
                                 cbSymbolType.ItemsSource = riskGroups;
@@ -142,9 +143,9 @@ namespace ObtaRio.UserUC.PgUserCenter
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         string sqlWhere = GetSql();
-                        if (this.DataContext is UserCenterViewModel)
+                        if (this.DataContext is UserCenterViewModel vm)
                         {
-                            (this.DataContext as UserCenterViewModel).QueryOrderByHistory(page, pageSize, sqlWhere, "desc");
+                            vm.QueryOrderByHistory(page, pageSize, sqlWhere, "desc");
                         }
                     }));
                 });
@@ -217,9 +218,9 @@ namespace ObtaRio.UserUC.PgUserCenter
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         string sqlWhere = GetSql_customer();
-                        if (this.DataContext is UserCenterViewModel)
+                        if (this.DataContext is UserCenterViewModel vm)
                         {
-                            (this.DataContext as UserCenterViewModel).QueryMyCustomerOrderByHistory(page, pageSize, sqlWhere, "desc");
+                            vm.QueryMyCustomerOrderByHistory(page, pageSize, sqlWhere, "desc");
                         }
                     }));
                 });
@@ -335,13 +336,9 @@ namespace ObtaRio.UserUC.PgUserCenter
             }
 
             int count = 0;
-            if (dg.ItemsSource is List<view_orderlist>)
+            if (dg.ItemsSource is List<view_orderlist> orders)
             {
-                var temp = dg.ItemsSource as List<view_orderlist>;
-                if (temp != null)
-                {
-                    count = temp.Count;
-                }
+                count = orders.Count;
 
                 if (e.Row.GetIndex() < count)
                 {
